@@ -64,8 +64,9 @@ namespace KeyTokenManager
                         // SystemDirectory starts with the system root, for example
                         // "C:\Windows\system32" gives "C:\". This matches the DriveInfo.Name
                         // format, so only the system drive is searched in the per-user and Program
-                        // Files locations.
-                        if(string.Compare(d.Name, System.Environment.SystemDirectory.Substring(0, 3)) == 0)
+                        // Files locations. Under Mono SystemDirectory is "", and the separator
+                        // added makes its root "/".
+                        if(string.Compare(d.Name, Path.GetPathRoot(System.Environment.SystemDirectory + Path.DirectorySeparatorChar)) == 0)
                         // 시스템이 설치된 디스크 드라이브
                         {
 							// The Folder for XP/Vista/7 
