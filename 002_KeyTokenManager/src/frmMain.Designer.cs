@@ -382,6 +382,7 @@ namespace KeyTokenManager
 			this.btnDelete.Size = new System.Drawing.Size(110, 30);
 			this.btnDelete.TabIndex = 7;
 			this.btnDelete.Text = "삭제";
+			this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
 			// 
 			// gbInfo
 			// 
