@@ -210,11 +210,9 @@ static int apdu(int h, struct token *t, const uint8_t *in, uint32_t in_len, uint
         uint32_t offset = (uint32_t)p2 * BLOCK;
         if (lc == 0 || (p2 > 0 && (!t->data[p1] || offset > t->len[p1])) || offset + lc > MAX_OBJECT)
             return 0x6B00;
-        uint8_t *data = realloc(p2 ? t->data[p1] : NULL, offset + lc);
-        if (p2 == 0)
-            free(t->data[p1]);
-        memcpy(data + offset, d, (size_t)lc);
-        t->data[p1] = data;
+        /* Block 0 starts the object anew: its old bytes are all overwritten or cut off. */
+        t->data[p1] = realloc(t->data[p1], offset + lc);
+        memcpy(t->data[p1] + offset, d, (size_t)lc);
         t->len[p1] = offset + lc;
         *changed = 1;
         return 0x9000;
