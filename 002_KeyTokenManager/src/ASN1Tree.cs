@@ -8,7 +8,7 @@ namespace KeyTokenManager
   class ASN1Tree
   {
     /// <summary>
-    /// The single root every load parses into; every getter path starts here.
+    /// The root of the last load, made new by each load; every getter path starts here.
     /// </summary>
     private ASN1Node m_nodeRoot;
 
@@ -37,12 +37,13 @@ namespace KeyTokenManager
     /// </summary>
     public int LoadFile(string sFileName)
     {
-      FileStream fs = new FileStream(sFileName, FileMode.Open);
+      FileStream fs = new FileStream(sFileName, FileMode.Open, FileAccess.Read);
 
       byte[] abData = new byte[fs.Length];
       fs.Read(abData, 0, (int)fs.Length);
       fs.Close();
 
+      m_nodeRoot = new ASN1Node();
       int iRetValue = MakeTree(m_nodeRoot, abData, 0);
       if (iRetValue != NO_ERROR)
       {
@@ -54,6 +55,7 @@ namespace KeyTokenManager
 
     public int LoadData(byte[] abData)
     {
+      m_nodeRoot = new ASN1Node();
       int iRetValue = MakeTree(m_nodeRoot, abData, 0);
       if (iRetValue != NO_ERROR)
       {
@@ -269,6 +271,7 @@ namespace KeyTokenManager
             return 4; // limit exceeded implementation restriction
           }
 
+          lNumber = 0;
           for(int j = 0; j <= i; j++)
           {
             lNumber = lNumber << 7;
@@ -305,7 +308,7 @@ namespace KeyTokenManager
         // Long form: the low 7 bits count the big-endian length bytes that follow, e.g. 0x82 0x01
         // 0x00 gives 256.
         bLength &= 0x7F;
-        if (bLength > 8)
+        if (bLength > 4)
         {
           return 6; // overflow on conversion of length to signed integer
         }
@@ -321,7 +324,7 @@ namespace KeyTokenManager
 
           iDataLength |= abData[iOffset++];
 
-          if (j == 0 && bLength == 0x08 && iDataLength >= 128)
+          if (j == 0 && bLength == 0x04 && iDataLength >= 128)
           {
             return 6; // overflow on conversion of length to signed integer
           }
@@ -329,7 +332,7 @@ namespace KeyTokenManager
       }
 
       // Data Value
-      if (iOffset + iDataLength > abData.Length)
+      if (iDataLength > abData.Length - iOffset)
       {
         return 1; // return error when invalid tag length
       }
@@ -661,14 +664,15 @@ namespace KeyTokenManager
           byte[] abSalt = new byte[nodeTemp.abValue.Length];
           Buffer.BlockCopy(nodeTemp.abValue, 0, abSalt, 0, nodeTemp.abValue.Length);
           
+          byte[] abIterationCount = (byte[])nodeTemp2.abValue.Clone();
           if (BitConverter.IsLittleEndian)
           {
-            // The INTEGER is big-endian. It is reversed in place in the tree node, so the node
-            // keeps the reversed bytes afterwards. ToUInt16 then reads the two lowest-order bytes:
-            // {0x08, 0x00} becomes {0x00, 0x08}, read as 0x0800 = 2048.
-            Array.Reverse(nodeTemp2.abValue);
+            // The INTEGER is big-endian. A copy is reversed, so the tree node keeps its bytes for
+            // the next call. ToUInt16 then reads the two lowest-order bytes: {0x08, 0x00} becomes
+            // {0x00, 0x08}, read as 0x0800 = 2048.
+            Array.Reverse(abIterationCount);
           }
-          int iIterationCount = BitConverter.ToUInt16(nodeTemp2.abValue, 0);
+          int iIterationCount = BitConverter.ToUInt16(abIterationCount, 0);
 
           // SEED Key
           Rfc2898DeriveBytes KeyGenerator = new Rfc2898DeriveBytes(sPassword, abSalt, iIterationCount);
@@ -690,8 +694,10 @@ namespace KeyTokenManager
           }
 
           SEED SEEDCrypto = new SEED();
-          // The value is passed by ref, so the node's value is replaced by the result and the tree
-          // holds the decrypted bytes after this. A null or empty result counts as failure.
+          // CBC replaces the array it is given by the result. It is given a detached node's
+          // value, so the tree keeps the ciphertext and a retry with another password decrypts
+          // it again. A null or empty result counts as failure.
+          nodeTemp2 = new ASN1Node() { abValue = nodeTemp2.abValue };
           SEEDCrypto.CBC(ref nodeTemp2.abValue, abSEEDKey, nodeTemp.abValue, 1);
 
           if (nodeTemp2.abValue == null || nodeTemp2.abValue.Length == 0)
@@ -742,13 +748,14 @@ namespace KeyTokenManager
         byte[] abSalt = new byte[nodeTemp.abValue.Length];
         Buffer.BlockCopy(nodeTemp.abValue, 0, abSalt, 0, nodeTemp.abValue.Length);
 
+        byte[] abIterationCount = (byte[])nodeTemp2.abValue.Clone();
         if (BitConverter.IsLittleEndian)
         {
-          // Same in-place reversal as the PBES2 branch; only the two lowest-order bytes of the
+          // Same reversal of a copy as the PBES2 branch; only the two lowest-order bytes of the
           // count are used.
-          Array.Reverse(nodeTemp2.abValue);
+          Array.Reverse(abIterationCount);
         }
-        int iIterationCount = BitConverter.ToUInt16(nodeTemp2.abValue, 0);
+        int iIterationCount = BitConverter.ToUInt16(abIterationCount, 0);
 
         // SEED Key
         PasswordDeriveBytes KeyGenerator = new PasswordDeriveBytes(sPassword, abSalt, "SHA1", iIterationCount);
@@ -777,6 +784,9 @@ namespace KeyTokenManager
         }
 
         SEED SEEDCrypto = new SEED();
+        // As in the PBES2 branch, a detached node takes the result and the tree keeps the
+        // ciphertext.
+        nodeTemp2 = new ASN1Node() { abValue = nodeTemp2.abValue };
         SEEDCrypto.CBC(ref nodeTemp2.abValue, abSEEDKey, abSEEDInitVector, 1);
 
         if (nodeTemp2.abValue == null || nodeTemp2.abValue.Length == 0)
@@ -915,7 +925,8 @@ namespace KeyTokenManager
     /// <summary>
     /// Entries are positional: a first entry, then the values in tree order. A value one byte over
     /// its accepted size loses its leading 0x00. Accepted sizes are 128 or 256 bytes for the first
-    /// and third values, up to 32 for the second, and 64 or 128 for the rest.
+    /// and third values, up to 32 for the second, and 64 or 128 for the rest; a shorter one of the
+    /// rest gets leading zeros up to half the first value's size.
     /// </summary>
     public int GetSignPriKeyData(out List<byte[]> labData)
     {
@@ -1055,6 +1066,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1074,6 +1091,12 @@ namespace KeyTokenManager
         {
           byte[] abNewData2 = new byte[nodeTemp.abValue.Length - 1];
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
+          labData.Add(abNewData2);
+        }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
           labData.Add(abNewData2);
         }
         else
@@ -1097,6 +1120,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1118,6 +1147,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1137,6 +1172,12 @@ namespace KeyTokenManager
         {
           byte[] abNewData2 = new byte[nodeTemp.abValue.Length - 1];
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
+          labData.Add(abNewData2);
+        }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
           labData.Add(abNewData2);
         }
         else
@@ -1243,6 +1284,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1262,6 +1309,12 @@ namespace KeyTokenManager
         {
           byte[] abNewData2 = new byte[nodeTemp.abValue.Length - 1];
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
+          labData.Add(abNewData2);
+        }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
           labData.Add(abNewData2);
         }
         else
@@ -1285,6 +1338,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1306,6 +1365,12 @@ namespace KeyTokenManager
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
           labData.Add(abNewData2);
         }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
+          labData.Add(abNewData2);
+        }
         else
         {
           return ERR_SIGN_PRI_KEY;
@@ -1325,6 +1390,12 @@ namespace KeyTokenManager
         {
           byte[] abNewData2 = new byte[nodeTemp.abValue.Length - 1];
           Buffer.BlockCopy(nodeTemp.abValue, 1, abNewData2, 0, nodeTemp.abValue.Length - 1);
+          labData.Add(abNewData2);
+        }
+        else if (iDataLength < labData[1].Length / 2)
+        {
+          byte[] abNewData2 = new byte[labData[1].Length / 2];
+          Buffer.BlockCopy(nodeTemp.abValue, 0, abNewData2, abNewData2.Length - iDataLength, iDataLength);
           labData.Add(abNewData2);
         }
         else

@@ -200,13 +200,13 @@ namespace KeyTokenManager
 						string sDirName = sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI")+6);
 						lstbyteData.Add(m_KorEncoding.GetBytes(sDirName));
 						// The entries must go in this order: header, dir name, certificate, key.
-						using ( FileStream fs = new FileStream(sHardDiskCert, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sHardDiskCert, FileMode.Open, FileAccess.Read) )
 						{
 							byte[] byteData = new byte[fs.Length];
 							fs.Read(byteData, 0, (int) fs.Length);
 							lstbyteData.Add(byteData);
 						}
-						using ( FileStream fs = new FileStream(sHardDiskPri, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sHardDiskPri, FileMode.Open, FileAccess.Read) )
 						{
 							byte[] byteData = new byte[fs.Length];
 							fs.Read(byteData, 0, (int) fs.Length);
@@ -351,7 +351,7 @@ namespace KeyTokenManager
 
 					int ret = 0;
 					byte[] pri_data = null;
-					using ( FileStream fs = new FileStream(sHardDiskPri, FileMode.Open) )
+					using ( FileStream fs = new FileStream(sHardDiskPri, FileMode.Open, FileAccess.Read) )
 					{
 						byte[]	pri_encd_data = new byte[fs.Length];
 						fs.Read(pri_encd_data, 0, (int) fs.Length);
@@ -403,11 +403,9 @@ namespace KeyTokenManager
 						if ( dlg_result == DialogResult.Yes )
 						{
 							// m_arrlstHSM and m_arrlstHSMIndex are parallel lists, so the same j
-							// is removed from both. The slot number is read first because it is
-							// still needed after the removal.
+							// is removed from both once ClearCert has cleared the slot. The slot
+							// number is read first because it is still needed after the removal.
 							int index = (int) m_arrlstHSMIndex[j];
-							m_arrlstHSM.RemoveAt(j);
-							m_arrlstHSMIndex.RemoveAt(j);
 							Cursor = Cursors.WaitCursor;
 							try
 							{
@@ -427,8 +425,13 @@ namespace KeyTokenManager
 								return;
 							}
 							Cursor = Cursors.Default;
-							// Marking the slot free lets the free-slot search below pick it again.
-							m_KeyToken.abCertState[index] = 0;
+							if ( ret == 0 )
+							{
+								m_arrlstHSM.RemoveAt(j);
+								m_arrlstHSMIndex.RemoveAt(j);
+								// Marking the slot free lets the free-slot search below pick it again.
+								m_KeyToken.abCertState[index] = 0;
+							}
 						}
 						else
 							return;
@@ -448,7 +451,7 @@ namespace KeyTokenManager
 
 						byte[] der_data = null;
 						List<byte[]> cert_der = null;
-						using ( FileStream fs = new FileStream(sHardDiskCert, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sHardDiskCert, FileMode.Open, FileAccess.Read) )
 						{
 							der_data = new byte[fs.Length];
 							fs.Read(der_data, 0, (int) fs.Length);
@@ -783,13 +786,13 @@ namespace KeyTokenManager
 						else
 							sDirName = sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI")+6);
 						lstbyteData.Add(m_KorEncoding.GetBytes(sDirName));
-						using ( FileStream fs = new FileStream(sUsbCert, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sUsbCert, FileMode.Open, FileAccess.Read) )
 						{
 							byte[] byteData = new byte[fs.Length];
 							fs.Read(byteData, 0, (int) fs.Length);
 							lstbyteData.Add(byteData);
 						}
-						using ( FileStream fs = new FileStream(sUsbPri, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sUsbPri, FileMode.Open, FileAccess.Read) )
 						{
 							byte[] byteData = new byte[fs.Length];
 							fs.Read(byteData, 0, (int) fs.Length);
@@ -929,7 +932,7 @@ namespace KeyTokenManager
 
 					int ret = 0;
 					byte[] pri_data = null;
-					using ( FileStream fs = new FileStream(sUsbPri, FileMode.Open) )
+					using ( FileStream fs = new FileStream(sUsbPri, FileMode.Open, FileAccess.Read) )
 					{
 						if ( sSourceDirectory.IndexOf("RAAdmin") >= 0 )	// 가져오려는 공인인증서가 RAAdmin 공인인증서이면
 						{
@@ -985,8 +988,6 @@ namespace KeyTokenManager
 						if ( dlg_result == DialogResult.Yes )
 						{
 							int index = (int) m_arrlstHSMIndex[j];
-							m_arrlstHSM.RemoveAt(j);
-							m_arrlstHSMIndex.RemoveAt(j);
 							Cursor = Cursors.WaitCursor;
 							try
 							{
@@ -1004,7 +1005,12 @@ namespace KeyTokenManager
 								return;
 							}
 							Cursor = Cursors.Default;
-							m_KeyToken.abCertState[index] = 0;
+							if ( ret == 0 )
+							{
+								m_arrlstHSM.RemoveAt(j);
+								m_arrlstHSMIndex.RemoveAt(j);
+								m_KeyToken.abCertState[index] = 0;
+							}
 						}
 						else
 							return;
@@ -1022,7 +1028,7 @@ namespace KeyTokenManager
 
 						byte[] der_data = null;
 						List<byte[]> cert_der = null;
-						using ( FileStream fs = new FileStream(sUsbCert, FileMode.Open) )
+						using ( FileStream fs = new FileStream(sUsbCert, FileMode.Open, FileAccess.Read) )
 						{
 							der_data = new byte[fs.Length];
 							fs.Read(der_data, 0, (int) fs.Length);
@@ -1454,8 +1460,6 @@ namespace KeyTokenManager
 						if ( dlg_result == DialogResult.Yes )
 						{
 							int index = (int) m_arrlstHSMIndex[j];
-							m_arrlstHSM.RemoveAt(j);
-							m_arrlstHSMIndex.RemoveAt(j);
 							Cursor = Cursors.WaitCursor;
 							try
 							{
@@ -1473,7 +1477,12 @@ namespace KeyTokenManager
 								return;
 							}
 							Cursor = Cursors.Default;
-							m_KeyToken.abCertState[index] = 0;
+							if ( ret == 0 )
+							{
+								m_arrlstHSM.RemoveAt(j);
+								m_arrlstHSMIndex.RemoveAt(j);
+								m_KeyToken.abCertState[index] = 0;
+							}
 						}
 						else
 							return;

@@ -167,6 +167,7 @@ namespace KeyTokenManager
 
                                 MessageBox.Show("KeyToken 보안토큰의 공인인증서 정보를 읽어오던 중에 아래의 에러가 발생하였습니다. KeyToken Manager가 종료됩니다. KeyToken을 분리후 다시 연결하십시오.\r\n\r\n" + ex.Message, "KeyToken Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 Application.Exit();
+                                return;
                             }
                             
                             if(iRet == 0)
@@ -231,6 +232,7 @@ namespace KeyTokenManager
 
                         MessageBox.Show("KeyToken 백업영역의 공인인증서 정보를 읽어오던 중에 아래의 에러가 발생하였습니다. KeyToken Manager가 종료됩니다. KeyToken을 분리후 다시 연결하십시오.\r\n\r\n" + ex.Message, "KeyToken Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Application.Exit();
+                        return;
                     }
                     
                     if(iRet == 0)
@@ -621,8 +623,8 @@ namespace KeyTokenManager
             }
 
             // The confirm box is recoloured here as well, because whether it matches depends on
-            // this box's text too.
-            if(string.Compare(this.txtPIN.Text, this.txtPINConfirm.Text) != 0)
+            // this box's text too; equal texts have the same length, so the range applies alike.
+            if(iBytes < 8 || iBytes > 16 || string.Compare(this.txtPIN.Text, this.txtPINConfirm.Text) != 0)
             {
                 this.txtPINConfirm.ForeColor = Color.DarkRed;
             }
@@ -677,7 +679,7 @@ namespace KeyTokenManager
 
             // As with txtPIN, the confirm box is recoloured because its match depends on this
             // text.
-            if(string.Compare(this.txtPINToBeChanged.Text, this.txtPINToBeChangedConfirm.Text) != 0)
+            if(iBytes < 8 || iBytes > 16 || string.Compare(this.txtPINToBeChanged.Text, this.txtPINToBeChangedConfirm.Text) != 0)
             {
                 this.txtPINToBeChangedConfirm.ForeColor = Color.DarkRed;
             }

@@ -30,6 +30,12 @@ namespace KeyTokenManager.Tests
                 new List<string> { "KR", "Seoul", "x" });
             byte[] cert = Data.MakeCertificate(withLocality, DateTime.UtcNow, X509Extensions.SubjectKeyIdentifier);
             Assert.Equal(ASN1Tree.ERR_CERT_INFO, Load(cert).GetCertInfo(out asInfo));
+
+            // A tree loaded again holds only the new document.
+            ASN1Tree tree = Load(cert);
+            Assert.Equal(0, tree.LoadData(Data.Certificate));
+            Assert.Equal(0, tree.GetCertInfo(out asInfo));
+            Assert.Equal("홍길동", asInfo[0]);
         }
 
         [Fact]
@@ -44,9 +50,16 @@ namespace KeyTokenManager.Tests
             Assert.Equal(0, Load(pbeSeed).GetDecryptedData(out abData, Npki.Password));
             Assert.Equal(Data.PrivateKeyInfo, abData);
 
-            Assert.Equal(ASN1Tree.ERR_PASSWORD, Load(pbes2).GetDecryptedData(out abData, "wrong-pass"));
-            Assert.Equal(ASN1Tree.ERR_PASSWORD, Load(pbeSeed).GetDecryptedData(out abData, "wrong-pass"));
+            ASN1Tree pbes2Tree = Load(pbes2), pbeSeedTree = Load(pbeSeed);
+            Assert.Equal(ASN1Tree.ERR_PASSWORD, pbes2Tree.GetDecryptedData(out abData, "wrong-pass"));
+            Assert.Equal(ASN1Tree.ERR_PASSWORD, pbeSeedTree.GetDecryptedData(out abData, "wrong-pass"));
             Assert.Null(abData);
+
+            // The same tree opens with the right password after a wrong one.
+            Assert.Equal(0, pbes2Tree.GetDecryptedData(out abData, Npki.Password));
+            Assert.Equal(Data.PrivateKeyInfo, abData);
+            Assert.Equal(0, pbeSeedTree.GetDecryptedData(out abData, Npki.Password));
+            Assert.Equal(Data.PrivateKeyInfo, abData);
 
             // An unencrypted key has no algorithm to open it with.
             Assert.Equal(ASN1Tree.ERR_DEC_DATA, Load(Data.PrivateKeyInfo).GetDecryptedData(out abData, Npki.Password));
@@ -81,6 +94,15 @@ namespace KeyTokenManager.Tests
             Assert.Equal(new[] { new byte[20] }.Concat(rsa), parts);
 
             Assert.Equal(ASN1Tree.ERR_SIGN_PRI_KEY, Load(Data.MakePrivateKeyInfo("1.2.3.4")).GetSignPriKeyData(out parts));
+
+            // A CRT coefficient one byte short keeps its slot size, with a leading zero.
+            Npki shortQInv = new Npki(51, "x", DateTime.UtcNow, 63);
+            byte[] qInv = new byte[64];
+            shortQInv.Key.QInv.ToByteArrayUnsigned().CopyTo(qInv, 1);
+            Assert.Equal(0, Load(shortQInv.PrivateKeyInfo).GetSignPriKeyData(out parts));
+            Assert.Equal(qInv, parts[8]);
+            Assert.Equal(0, Load(shortQInv.RsaPrivateKey).GetSignPriKeyData(out parts));
+            Assert.Equal(qInv, parts[8]);
         }
     }
 }

@@ -22,8 +22,9 @@ namespace KeyTokenManager.Tests
     /// <summary>
     /// Test data in the NPKI layouts, made with BouncyCastle from a fixed seed so every run sees the
     /// same bytes: a certificate whose second extension is the subject key identifier, an
-    /// RSA-1024 key whose parts have the sizes the token takes, its PKCS#8 form with the random
-    /// number attribute, and that form encrypted with a password in either key file layout.
+    /// RSA-1024 key whose parts have the sizes the token takes (the CRT coefficient may be chosen
+    /// shorter), its PKCS#8 form with the random number attribute, and that form encrypted with a
+    /// password in either key file layout.
     /// </summary>
     class Npki
     {
@@ -38,7 +39,7 @@ namespace KeyTokenManager.Tests
         public readonly byte[] RsaPrivateKey;
         private readonly SecureRandom m_random;
 
-        public Npki(int iSeed, string sName, DateTime dtNotAfter)
+        public Npki(int iSeed, string sName, DateTime dtNotAfter, int iQInvSize = 64)
         {
             m_random = SecureRandom.GetInstance("SHA1PRNG", false);
             m_random.SetSeed(iSeed);
@@ -49,7 +50,7 @@ namespace KeyTokenManager.Tests
                 KeyPair = gen.GenerateKeyPair();
                 Key = (RsaPrivateCrtKeyParameters)KeyPair.Private;
             } while (Size(Key.Exponent) != 128 || Size(Key.P) != 64 || Size(Key.Q) != 64 ||
-                     Size(Key.DP) != 64 || Size(Key.DQ) != 64 || Size(Key.QInv) != 64);
+                     Size(Key.DP) != 64 || Size(Key.DQ) != 64 || Size(Key.QInv) != iQInvSize);
 
             X509Name subject = new X509Name(
                 new List<DerObjectIdentifier> { X509Name.C, X509Name.O, X509Name.OU, X509Name.CN },

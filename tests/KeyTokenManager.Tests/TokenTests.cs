@@ -232,6 +232,19 @@ namespace KeyTokenManager.Tests
                 ui.Tick();
                 Assert.Equal("홍길동", Assert.Single(ui.List("lvHSM").Items.Cast<ListViewItem>()).SubItems[2].Text);
                 Assert.Equal(3, ui.Token.abCertState[0]);
+
+                // A wrong token PIN while overwriting leaves the certificate listed, so the next
+                // try asks again.
+                ChooseHardDiskCertificate(ui, "rbHSM");
+                ui.Get<TextBox>("txtCertPW").Text = Npki.Password;
+                ui.Get<TextBox>("txtKeyTokenPW").Text = "99999999";
+                var messages = ui.Answer(DialogResult.Yes, "btnCopy_Click");
+                Assert.StartsWith("보안토큰에 동일한 공인인증서가 존재합니다.", messages[0]);
+                Assert.Contains("[4]회", messages[1]);
+                ui.Get<TextBox>("txtKeyTokenPW").Text = PIN;
+                messages = ui.Answer(DialogResult.Yes, "btnCopy_Click");
+                Assert.StartsWith("보안토큰에 동일한 공인인증서가 존재합니다.", messages[0]);
+                Assert.Equal("공인인증서를 성공적으로 복사하였습니다.", messages[1]);
             }
         }
 
