@@ -131,6 +131,10 @@ namespace KeyTokenInit
 
 			r.X += 15;
 			e.Graphics.DrawString(Text, Font, TextBrush, r);
+
+			TextBrush.Dispose();
+			LinePen.Dispose();
+			ShadowPen.Dispose();
 		}
 	}
 }
