@@ -32,8 +32,8 @@ namespace KeyTokenManager
     System.Text.Encoding korEncoding = System.Text.Encoding.GetEncoding("ks_c_5601-1987");
 
     /// <summary>
-    /// A nonzero result is a parse code 1–8 from SetNodeTLV or MakeTree. These share numbers with
-    /// the named constants but not their meaning.
+    /// A nonzero result is an ASN1Err code from SetNodeTLV or MakeTree. These share numbers with
+    /// this class's constants but not their meaning.
     /// </summary>
     public int LoadFile(string sFileName)
     {
@@ -44,30 +44,18 @@ namespace KeyTokenManager
       fs.Close();
 
       m_nodeRoot = new ASN1Node();
-      int iRetValue = MakeTree(m_nodeRoot, abData, 0);
-      if (iRetValue != NO_ERROR)
-      {
-        return iRetValue;
-      }
-
-      return NO_ERROR;
+      return MakeTree(m_nodeRoot, abData, 0);
     }
 
     public int LoadData(byte[] abData)
     {
       m_nodeRoot = new ASN1Node();
-      int iRetValue = MakeTree(m_nodeRoot, abData, 0);
-      if (iRetValue != NO_ERROR)
-      {
-        return iRetValue;
-      }
-
-      return NO_ERROR;
+      return MakeTree(m_nodeRoot, abData, 0);
     }
 
     /// <summary>
     /// Parses the element at iOffset into nodeRoot and its subtree. The element must end exactly at
-    /// the end of abData; trailing bytes give 8.
+    /// the end of abData; trailing bytes give TLV_DATA_LENGTH_MISMATCH.
     /// </summary>
     private int MakeTree(ASN1Node nodeRoot, byte[] abData, int iOffset)
     {
@@ -79,10 +67,10 @@ namespace KeyTokenManager
 
       if (iOffset + nodeRoot.abRawData.Length != abData.Length)
       {
-        return 8;
+        return ASN1Err.TLV_DATA_LENGTH_MISMATCH;
       }
 
-      if (nodeRoot.Tag.bPC == 0x20) // constructed : choice
+      if (nodeRoot.Tag.bPC == ASN1Tag.PC_CONSTRUCTED) // constructed : choice
       {
         iRetValue = AppendChildNodes(nodeRoot);
         if (iRetValue != NO_ERROR)
@@ -91,7 +79,7 @@ namespace KeyTokenManager
         }
       }
       // Bit String (03)일 경우에도 트리를 생성해 본다.
-      else if (nodeRoot.Tag.lNumber == 0x03)
+      else if (nodeRoot.Tag.lNumber == ASN1Tag.NUM_BIT_STRING)
       {
         // Bit string contents are tried as nested DER after the leading unused-bits byte, hence
         // offset 1. On failure the node stays a leaf and the call still returns 0.
@@ -103,11 +91,11 @@ namespace KeyTokenManager
         }
         else
         {
-          return 0;
+          return NO_ERROR;
         }
       }
       // Octet String (04)일 경우에도 트리를 생성해 본다.
-      else if (nodeRoot.Tag.lNumber == 0x04)
+      else if (nodeRoot.Tag.lNumber == ASN1Tag.NUM_OCTET_STRING)
       {
         // Octet string contents are tried from offset 0, with the same leaf fallback.
         ASN1Node nodeChild = new ASN1Node();
@@ -118,11 +106,11 @@ namespace KeyTokenManager
         }
         else
         {
-          return 0;
+          return NO_ERROR;
         }
       }
 
-      return 0;
+      return NO_ERROR;
     }
 
     /// <summary>
@@ -133,7 +121,7 @@ namespace KeyTokenManager
     {
       if (nodeCurrent.iLength == 0)
       {
-        return 0;
+        return NO_ERROR;
       }
 
       int iRetValue;
@@ -150,7 +138,7 @@ namespace KeyTokenManager
         }
         nodeCurrent.arrlstChild.Add(nodeChild);
 
-        if (nodeChild.Tag.bPC == 0x20) // constructed : choice
+        if (nodeChild.Tag.bPC == ASN1Tag.PC_CONSTRUCTED) // constructed : choice
         {
           iRetValue = AppendChildNodes(nodeChild);
           if (iRetValue != NO_ERROR)
@@ -159,7 +147,7 @@ namespace KeyTokenManager
           }
         }
         // Bit String (03)일 경우에도 트리를 생성해 본다.
-        else if (nodeChild.Tag.lNumber == 0x03)
+        else if (nodeChild.Tag.lNumber == ASN1Tag.NUM_BIT_STRING)
         {
           ASN1Node nodeSubChild = new ASN1Node();
           iRetValue = MakeTree(nodeSubChild, nodeChild.abValue, 1);
@@ -174,7 +162,7 @@ namespace KeyTokenManager
           }
         }
         // Octet String (04)일 경우에도 트리를 생성해 본다.
-        else if (nodeChild.Tag.lNumber == 0x04)
+        else if (nodeChild.Tag.lNumber == ASN1Tag.NUM_OCTET_STRING)
         {
           ASN1Node nodeSubChild = new ASN1Node();
           iRetValue = MakeTree(nodeSubChild, nodeChild.abValue, 0);
@@ -194,59 +182,61 @@ namespace KeyTokenManager
         iOffset += nodeChild.abRawData.Length;
       }
 
-      return 0;
+      return NO_ERROR;
     }
 
     /// <summary>
-    /// Parses one tag-length-value at iOffset into nodeToAppend without recursing. Returns 0, or a
-    /// parse code 1–7. abRawData gets the whole encoding so callers can step past it.
+    /// Parses one tag-length-value at iOffset into nodeToAppend without recursing. Returns
+    /// NO_ERROR, or an ASN1Err code. abRawData gets the whole encoding so callers can step past it.
     /// </summary>
     private int SetNodeTLV(ASN1Node nodeToAppend, byte[] abData, int iOffset)
     {
       int iOldOffset = iOffset;
       if (iOffset >= abData.Length)
       {
-        return 1; // return error when invalid tag length
+        return ASN1Err.DATA_OVERFLOW; // return error when invalid tag length
       }
 
       // Identifier
       byte bData = abData[iOffset++];
       // The identifier byte splits into class (bits 7–6), constructed flag (bit 5) and tag number
       // (bits 4–0). For example 0x30 gives class 0, constructed, number 0x10.
-      byte bClass = (byte)(bData & 0xC0);
-      byte bPC = (byte)(bData & 0x20);
-      byte bNumber = (byte)(bData & 0x1F);
-      long lNumber = (long)bNumber;
+      byte bClass = (byte)(bData & ASN1Tag.CLASS_MASK);
+      byte bPC = (byte)(bData & ASN1Tag.PC_MASK);
+      byte bNumber = (byte)(bData & ASN1Tag.NUM_MASK);
+      long lNumber = bNumber;
 
       // In the universal class, numbers that must be primitive are rejected when constructed and
       // the reverse. 0x0E and 0x0F are rejected in either form.
-      if (bClass == 0x00)
+      if (bClass == ASN1Tag.CLASS_UNIVERSAL)
       {
-        if (bPC == 0x00)
+        if (bPC == ASN1Tag.PC_PRIMITIVE)
         {
-          if (bNumber == 0x08 || bNumber == 0x0B || bNumber == 0x10 || bNumber == 0x11)
+          if (bNumber == ASN1Tag.NUM_EXTERNAL || bNumber == ASN1Tag.NUM_EMBEDDED_PDV
+              || bNumber == ASN1Tag.NUM_SEQUENCE || bNumber == ASN1Tag.NUM_SET)
           {
-            return 2; // wrong Universal class tag number
+            return ASN1Err.TAG_PC_STATE_MISMATCH; // wrong Universal class tag number
           }
         }
         else
         {
-          if (bNumber == 0x00 || bNumber == 0x01 || bNumber == 0x02
-              || bNumber == 0x05 || bNumber == 0x06 || bNumber == 0x09
-              || bNumber == 0x0A || bNumber == 0x0D)
+          if (bNumber == ASN1Tag.NUM_EOC || bNumber == ASN1Tag.NUM_BOOLEAN
+              || bNumber == ASN1Tag.NUM_INTEGER || bNumber == ASN1Tag.NUM_NULL
+              || bNumber == ASN1Tag.NUM_OBJECT_IDENTIFIER || bNumber == ASN1Tag.NUM_REAL
+              || bNumber == ASN1Tag.NUM_ENUMERATED || bNumber == ASN1Tag.NUM_RELATIVE_OID)
           {
-            return 2; // wrong Universal class Constructed encoding
+            return ASN1Err.TAG_PC_STATE_MISMATCH; // wrong Universal class Constructed encoding
           }
         }
 
-        if (bNumber == 0x0E || bNumber == 0x0F)
+        if (bNumber == ASN1Tag.NUM_RESERVED1 || bNumber == ASN1Tag.NUM_RESERVED2)
         {
-          return 3; // DKUI test result
+          return ASN1Err.TAG_NUMBER_RESERVED;
         }
 
         // High-tag form: the next bytes carry the number in base 128, with bit 7 set on every byte
         // but the last; at most nine are read.
-        if (bNumber == 0x1F)
+        if (bNumber == ASN1Tag.NUM_USE_LONG_FORM)
         {
           byte[] abTagNumData = new byte[9];
           int i = 0;
@@ -254,7 +244,7 @@ namespace KeyTokenManager
           {
             if (iOffset >= abData.Length)
             {
-              return 1; // return error when invalid tag length
+              return ASN1Err.DATA_OVERFLOW; // return error when invalid tag length
             }
             abTagNumData[i] = abData[iOffset++];
 
@@ -268,7 +258,7 @@ namespace KeyTokenManager
           // rejected.
           if (i == 9 || (i == 8 && (abTagNumData[0] & 0x40) != 0x00))
           {
-            return 4; // limit exceeded implementation restriction
+            return ASN1Err.TAG_NUMBER_OVERFLOW; // limit exceeded implementation restriction
           }
 
           lNumber = 0;
@@ -282,7 +272,7 @@ namespace KeyTokenManager
       
       if (iOffset >= abData.Length)
       {
-        return 1; // return error when invalid tag length
+        return ASN1Err.DATA_OVERFLOW; // return error when invalid tag length
       }
 
       // Length
@@ -297,11 +287,11 @@ namespace KeyTokenManager
       }
       else if (bLength == 0x80)
       {
-        return 7; // unexpected Indefinite length BER encoding
+        return ASN1Err.LENGTH_INDEFINITE_FORM_NOT_SUPPORTED; // unexpected Indefinite length BER encoding
       }
       else if (bLength == 0xFF)
       {
-        return 5;
+        return ASN1Err.LENGTH_NOT_TO_BE_USED;
       }
       else // Long Form
       {
@@ -310,7 +300,7 @@ namespace KeyTokenManager
         bLength &= 0x7F;
         if (bLength > 4)
         {
-          return 6; // overflow on conversion of length to signed integer
+          return ASN1Err.LENGTH_OVERFLOW; // overflow on conversion of length to signed integer
         }
 
         for (byte j = 0; j < bLength; j++)
@@ -319,14 +309,14 @@ namespace KeyTokenManager
 
           if (iOffset >= abData.Length)
           {
-            return 1; // return error when invalid tag length
+            return ASN1Err.DATA_OVERFLOW; // return error when invalid tag length
           }
 
           iDataLength |= abData[iOffset++];
 
           if (j == 0 && bLength == 0x04 && iDataLength >= 128)
           {
-            return 6; // overflow on conversion of length to signed integer
+            return ASN1Err.LENGTH_OVERFLOW; // overflow on conversion of length to signed integer
           }
         }
       }
@@ -334,7 +324,7 @@ namespace KeyTokenManager
       // Data Value
       if (iDataLength > abData.Length - iOffset)
       {
-        return 1; // return error when invalid tag length
+        return ASN1Err.DATA_OVERFLOW; // return error when invalid tag length
       }
 
       // Fields are written only after every bounds check has passed, so a failed parse leaves the
