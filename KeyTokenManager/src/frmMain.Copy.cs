@@ -366,9 +366,9 @@ namespace KeyTokenManager
 							return;
 						}
 						ret = asn1_tree.GetDecryptedData(out pri_data, txtCertPW.Text);
-						// Return 5 from GetDecryptedData is a wrong certificate password; any
+						// ERR_PASSWORD from GetDecryptedData is a wrong certificate password; any
 						// other non-zero code is treated as a damaged certificate.
-						if ( ret == 5 )
+						if ( ret == ASN1Tree.ERR_PASSWORD )
 						{
 							MessageBox.Show("공인인증서 비밀번호를 잘못 입력하셨습니다.",
 								"KeyToken Manager", MessageBoxButtons.OK,
@@ -954,7 +954,7 @@ namespace KeyTokenManager
 								return;
 							}
 							ret = asn1_tree.GetDecryptedData(out pri_data, txtCertPW.Text);
-							if ( ret == 5 )
+							if ( ret == ASN1Tree.ERR_PASSWORD )
 							{
 								MessageBox.Show("공인인증서 비밀번호를 잘못 입력하셨습니다.",
 									"KeyToken Manager", MessageBoxButtons.OK,
@@ -1425,7 +1425,7 @@ namespace KeyTokenManager
 							return;
 						}
 						ret = asn1_tree.GetDecryptedData(out pri_data, txtCertPW.Text);
-						if ( ret == 5 )
+						if ( ret == ASN1Tree.ERR_PASSWORD )
 						{
 							MessageBox.Show("공인인증서 비밀번호를 잘못 입력하셨습니다.",
 								"KeyToken Manager", MessageBoxButtons.OK,
