@@ -9,7 +9,7 @@ namespace KeyTokenManager
 	public partial class frmMain : Form
 	{
 		/// <summary>
-		/// Identify which list holds the selected source. m_iCurrentListVew also takes 0 when
+		/// Identify which list holds the selected source. m_iCurrentListVew is KeyToken_IDLE when
 		/// nothing is checked and -1 while a handler is rebuilding the panel.
 		/// </summary>
 		private const int KeyToken_IDLE = 0;
@@ -88,14 +88,12 @@ namespace KeyTokenManager
                     }
 
                     btnDelete.Enabled = true;
-                    // Values 2, 3 and 4 here match KeyToken_USB, KeyToken_TOKEN and
-                    // KeyToken_BACKUP, which rbHSM_Click, rbBackup_Click and rbUSB_Click test.
-                    m_iCurrentListVew = 2;
+                    m_iCurrentListVew = KeyToken_USB;
                 }
                 else
                 {
                     lblCertState.ForeColor = SystemColors.ControlText;
-                    m_iCurrentListVew = 0;
+                    m_iCurrentListVew = KeyToken_IDLE;
                 }
             }
 		}
@@ -125,13 +123,13 @@ namespace KeyTokenManager
 
 					btnDelete.Enabled = true ;
 
-					m_iCurrentListVew = 3 ;
+					m_iCurrentListVew = KeyToken_TOKEN ;
 					txtKeyTokenPW.Focus() ;
 				}
 				else
 				{
 					lblCertState.ForeColor = SystemColors.ControlText ;
-					m_iCurrentListVew = 0 ;
+					m_iCurrentListVew = KeyToken_IDLE ;
 				}
 			}
 		}
@@ -175,13 +173,13 @@ namespace KeyTokenManager
 					txtKeyTokenPW.Enabled = true ;
 
 					btnDelete.Enabled = true ;
-					m_iCurrentListVew = 4 ;
+					m_iCurrentListVew = KeyToken_BACKUP ;
 					txtKeyTokenPW.Focus() ;
 				}
 				else
 				{
 					lblCertState.ForeColor = SystemColors.ControlText ;
-					m_iCurrentListVew = 0 ;
+					m_iCurrentListVew = KeyToken_IDLE ;
 				}
 			}
 		}
@@ -196,8 +194,8 @@ namespace KeyTokenManager
 			// Short-circuiting keeps each CheckedItems[0] lookup on the list that is actually
 			// current. A USB path containing "RAAdmin", or a backup row whose column 6 is "*",
 			// skips the certificate password.
-			if ( ( m_iCurrentListVew == 2 && lvUSB.CheckedItems[0].SubItems[2].Text.IndexOf("RAAdmin") >= 0 ) ||
-				( m_iCurrentListVew == 4 && string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 ) )
+			if ( ( m_iCurrentListVew == KeyToken_USB && lvUSB.CheckedItems[0].SubItems[2].Text.IndexOf("RAAdmin") >= 0 ) ||
+				( m_iCurrentListVew == KeyToken_BACKUP && string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 ) )
 			{
 				lblCertPW.Enabled = false ;
 				pnlCertPW.BackColor = SystemColors.Control ;
