@@ -23,7 +23,7 @@ namespace KeyTokenManager
 			e
 			)
 		{
-			if ( m_iCurrentListVew == KeyToken_HARD )	// 하드 디스크 공인인증서를 복사하고자 하는 경우
+			if ( m_iCurrentListView == KeyToken_HARD )	// 하드 디스크 공인인증서를 복사하고자 하는 경우
 			{
 				string sSourceDirectory = lvHard.CheckedItems[0].SubItems[2].Text;	// 선택한 공인인증서들이 존재하는 하드 디스크 위치
 				string sHardDiskCert = Path.Combine(sSourceDirectory, "signCert.der");
@@ -608,7 +608,7 @@ namespace KeyTokenManager
 					MessageBox.Show("공인인증서를 성공적으로 복사하였습니다.", "KeyToken Manager", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				}
 			}
-			else if ( m_iCurrentListVew == KeyToken_USB )	// 이동식 디스크 공인인증서를 복사하고자 하는 경우
+			else if ( m_iCurrentListView == KeyToken_USB )	// 이동식 디스크 공인인증서를 복사하고자 하는 경우
 			{
 				string sSourceDirectory = lvUSB.CheckedItems[0].SubItems[2].Text;
 				string sUsbCert;
@@ -1180,7 +1180,7 @@ namespace KeyTokenManager
 					MessageBox.Show("공인인증서를 성공적으로 복사하였습니다.", "KeyToken Manager", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				}
 			}
-			else if ( m_iCurrentListVew == KeyToken_BACKUP )	// KeyToken 백업영역 공인인증서를 복사하고자 하는 경우
+			else if ( m_iCurrentListView == KeyToken_BACKUP )	// KeyToken 백업영역 공인인증서를 복사하고자 하는 경우
 			{
 				if ( rbHSM.Checked == true )	// 보안토큰에 저장할 경우
 				{

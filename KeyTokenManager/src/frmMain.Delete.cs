@@ -13,9 +13,9 @@ namespace KeyTokenManager
 		/// </summary>
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
-			if ( m_iCurrentListVew == KeyToken_HARD || m_iCurrentListVew == KeyToken_USB )
+			if ( m_iCurrentListView == KeyToken_HARD || m_iCurrentListView == KeyToken_USB )
 			{
-				ListView lv = ( m_iCurrentListVew == KeyToken_HARD ) ? lvHard : lvUSB ;
+				ListView lv = ( m_iCurrentListView == KeyToken_HARD ) ? lvHard : lvUSB ;
 				if ( DialogResult.No == MessageBox.Show("선택한 공인인증서를 삭제하시겠습니까?", "KeyToken Manager",
 					MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) )
 					return ;
@@ -32,7 +32,7 @@ namespace KeyTokenManager
 				return ;
 			}
 
-			if ( m_iCurrentListVew != KeyToken_TOKEN && m_iCurrentListVew != KeyToken_BACKUP )
+			if ( m_iCurrentListView != KeyToken_TOKEN && m_iCurrentListView != KeyToken_BACKUP )
 				return ;
 
 			int iByteCount = m_KorEncoding.GetByteCount(txtKeyTokenPW.Text) ;
@@ -55,7 +55,7 @@ namespace KeyTokenManager
 				return ;
 			}
 
-			string sArea = ( m_iCurrentListVew == KeyToken_TOKEN ) ? "보안토큰" : "백업영역" ;
+			string sArea = ( m_iCurrentListView == KeyToken_TOKEN ) ? "보안토큰" : "백업영역" ;
 			if ( DialogResult.No == MessageBox.Show(sArea+"의 선택한 공인인증서를 삭제하시겠습니까?", "KeyToken Manager",
 				MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) )
 				return ;
@@ -64,7 +64,7 @@ namespace KeyTokenManager
 			Cursor = Cursors.WaitCursor ;
 			try
 			{
-				if ( m_iCurrentListVew == KeyToken_TOKEN )
+				if ( m_iCurrentListView == KeyToken_TOKEN )
 				{
 					// Row n of lvHSM holds the certificate of slot m_arrlstHSMIndex[n].
 					foreach ( ListViewItem lvi in lvHSM.CheckedItems )

@@ -31,7 +31,7 @@ namespace KeyTokenManager
 
 		private Encoding m_KorEncoding = Encoding.GetEncoding("ks_c_5601-1987");
 
-		private int m_iCurrentListVew = KeyToken_IDLE;
+		private int m_iCurrentListView = KeyToken_IDLE;
 
 		/// <summary>
 		/// Lines from a source list to a copy destination, each a pair of points in form
@@ -52,7 +52,7 @@ namespace KeyTokenManager
 		private void resetPanelCert(ListView lvCurrent)
 		{
 			if ( lvCurrent == null )
-				m_iCurrentListVew = -1 ;
+				m_iCurrentListView = -1 ;
 
 			ListView[] alv = { lvHard, lvUSB, lvHSM, lvBackup } ;
 			foreach ( ListView lv in alv )
@@ -92,7 +92,7 @@ namespace KeyTokenManager
 			lblCertState.Text = "※ 복사하거나 삭제할 공인인증서를 선택하십시오." ;
 
 			if ( lvCurrent == null )
-				m_iCurrentListVew = KeyToken_IDLE ;
+				m_iCurrentListView = KeyToken_IDLE ;
 		}
 
 		private void resetLine()

@@ -9,7 +9,7 @@ namespace KeyTokenManager
 	public partial class frmMain : Form
 	{
 		/// <summary>
-		/// Identify which list holds the selected source. m_iCurrentListVew is KeyToken_IDLE when
+		/// Identify which list holds the selected source. m_iCurrentListView is KeyToken_IDLE when
 		/// nothing is checked and -1 while a handler is rebuilding the panel.
 		/// </summary>
 		private const int KeyToken_IDLE = 0;
@@ -29,9 +29,9 @@ namespace KeyTokenManager
 
             // resetPanelCert can raise ItemChecked on other lists. Setting -1 first makes those
             // nested events return at once, so only the outer handler rebuilds the panel.
-            if (m_iCurrentListVew != -1)
+            if (m_iCurrentListView != -1)
             {
-                m_iCurrentListVew = -1;
+                m_iCurrentListView = -1;
                 this.resetPanelCert(lvUSB);
 
                 if (lvUSB.CheckedItems.Count > 0)
@@ -88,12 +88,12 @@ namespace KeyTokenManager
                     }
 
                     btnDelete.Enabled = true;
-                    m_iCurrentListVew = KeyToken_USB;
+                    m_iCurrentListView = KeyToken_USB;
                 }
                 else
                 {
                     lblCertState.ForeColor = SystemColors.ControlText;
-                    m_iCurrentListVew = KeyToken_IDLE;
+                    m_iCurrentListView = KeyToken_IDLE;
                 }
             }
 		}
@@ -103,9 +103,9 @@ namespace KeyTokenManager
 		/// </summary>
 		private void lvHSM_ItemChecked(object sender, ItemCheckedEventArgs e)
 		{
-			if ( m_iCurrentListVew != -1 )
+			if ( m_iCurrentListView != -1 )
 			{
-				m_iCurrentListVew = -1 ;
+				m_iCurrentListView = -1 ;
 				this.resetPanelCert(lvHSM) ;
 
 				if ( lvHSM.CheckedItems.Count > 0 )
@@ -123,13 +123,13 @@ namespace KeyTokenManager
 
 					btnDelete.Enabled = true ;
 
-					m_iCurrentListVew = KeyToken_TOKEN ;
+					m_iCurrentListView = KeyToken_TOKEN ;
 					txtKeyTokenPW.Focus() ;
 				}
 				else
 				{
 					lblCertState.ForeColor = SystemColors.ControlText ;
-					m_iCurrentListVew = KeyToken_IDLE ;
+					m_iCurrentListView = KeyToken_IDLE ;
 				}
 			}
 		}
@@ -140,9 +140,9 @@ namespace KeyTokenManager
 		/// </summary>
 		private void lvBackup_ItemChecked(object sender, ItemCheckedEventArgs e)
 		{
-			if ( m_iCurrentListVew != -1 )
+			if ( m_iCurrentListView != -1 )
 			{
-				m_iCurrentListVew = -1 ;
+				m_iCurrentListView = -1 ;
 				this.resetPanelCert(lvBackup) ;
 
 				if ( lvBackup.CheckedItems.Count > 0 )
@@ -173,13 +173,13 @@ namespace KeyTokenManager
 					txtKeyTokenPW.Enabled = true ;
 
 					btnDelete.Enabled = true ;
-					m_iCurrentListVew = KeyToken_BACKUP ;
+					m_iCurrentListView = KeyToken_BACKUP ;
 					txtKeyTokenPW.Focus() ;
 				}
 				else
 				{
 					lblCertState.ForeColor = SystemColors.ControlText ;
-					m_iCurrentListVew = KeyToken_IDLE ;
+					m_iCurrentListView = KeyToken_IDLE ;
 				}
 			}
 		}
@@ -194,8 +194,8 @@ namespace KeyTokenManager
 			// Short-circuiting keeps each CheckedItems[0] lookup on the list that is actually
 			// current. A USB path containing "RAAdmin", or a backup row whose column 6 is "*",
 			// skips the certificate password.
-			if ( ( m_iCurrentListVew == KeyToken_USB && lvUSB.CheckedItems[0].SubItems[2].Text.IndexOf("RAAdmin") >= 0 ) ||
-				( m_iCurrentListVew == KeyToken_BACKUP && string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 ) )
+			if ( ( m_iCurrentListView == KeyToken_USB && lvUSB.CheckedItems[0].SubItems[2].Text.IndexOf("RAAdmin") >= 0 ) ||
+				( m_iCurrentListView == KeyToken_BACKUP && string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 ) )
 			{
 				lblCertPW.Enabled = false ;
 				pnlCertPW.BackColor = SystemColors.Control ;
@@ -220,20 +220,20 @@ namespace KeyTokenManager
 			this.resetLine() ;
 
 			// Any value other than HARD or USB falls through to the backup-area line.
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				this.drawLineHardToHSM() ;
-			else if ( m_iCurrentListVew == KeyToken_USB )
+			else if ( m_iCurrentListView == KeyToken_USB )
 				this.drawLineUSBToHSM() ;
 			else
 				this.drawLineBackupToHSM() ;
 
 			lblCertState.ForeColor = Color.Blue ;
 
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				lblCertState.Text = "※ 선택한 하드 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
-			else if ( m_iCurrentListVew == KeyToken_USB )
+			else if ( m_iCurrentListView == KeyToken_USB )
 				lblCertState.Text = "※ 선택한 이동식 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
-			else if ( m_iCurrentListVew == KeyToken_BACKUP )
+			else if ( m_iCurrentListView == KeyToken_BACKUP )
 				lblCertState.Text = "※ 선택한 백업영역의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
 
 			// Delete is turned off once a copy destination is picked, so the two actions never
@@ -257,18 +257,18 @@ namespace KeyTokenManager
 
 			// In the handlers shown, rbBackup is enabled only for a removable-disk source, so the
 			// else branch draws the USB line.
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				this.drawLineHardToBackup() ;
 			else
                 this.drawLineUSBToBackup();
 
 			lblCertState.ForeColor = Color.Blue ;
 
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				lblCertState.Text = "※ 선택한 하드 디스크의 공인인증서를 백업영역으로 복사할 수 있습니다.\r\n\r\nKeyToken 비밀번호를 입력하십시오." ;
-			else if ( m_iCurrentListVew == KeyToken_USB )
+			else if ( m_iCurrentListView == KeyToken_USB )
 				lblCertState.Text = "※ 선택한 이동식 디스크의 공인인증서를 백업영역으로 복사할 수 있습니다.\r\n\r\nKeyToken 비밀번호를 입력하십시오." ;
-			else if ( m_iCurrentListVew == KeyToken_BACKUP )
+			else if ( m_iCurrentListView == KeyToken_BACKUP )
 				lblCertState.Text = "※ 선택한 백업영역의 공인인증서를 백업영역으로 복사할 수 있습니다.\r\n\r\nKeyToken 비밀번호를 입력하십시오." ;
 
 			btnDelete.Enabled = false ;
@@ -283,7 +283,7 @@ namespace KeyTokenManager
 
 			// A copy between disks never touches the token, so the token PIN is asked for only
 			// when the source is the backup area.
-			if ( m_iCurrentListVew == KeyToken_BACKUP )
+			if ( m_iCurrentListView == KeyToken_BACKUP )
 			{
 				lblKeyTokenPW.Enabled = true ;
 				pnlKeyTokenPW.BackColor = Color.White ;
@@ -300,20 +300,20 @@ namespace KeyTokenManager
 
 			this.resetLine() ;
 
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				this.drawLineHardToUSB() ;
-			else if ( m_iCurrentListVew == KeyToken_USB )
+			else if ( m_iCurrentListView == KeyToken_USB )
 				this.drawLineUSBToUSB() ;
 			else
 				this.drawLineBackupToUSB() ;
 
 			lblCertState.ForeColor = Color.Blue ;
 
-			if ( m_iCurrentListVew == KeyToken_HARD )
+			if ( m_iCurrentListView == KeyToken_HARD )
 				lblCertState.Text = "※ 선택한 하드 디스크의 공인인증서를 이동식 디스크로 복사할 수 있습니다." ;
-			else if ( m_iCurrentListVew == KeyToken_USB )
+			else if ( m_iCurrentListView == KeyToken_USB )
 				lblCertState.Text = "※ 선택한 이동식 디스크의 공인인증서를 이동식 디스크로 복사할 수 있습니다." ;
-			else if ( m_iCurrentListVew == KeyToken_BACKUP )
+			else if ( m_iCurrentListView == KeyToken_BACKUP )
 				lblCertState.Text = "※ 선택한 백업영역의 공인인증서를 이동식 디스크로 복사할 수 있습니다.\r\n\r\nKeyToken 비밀번호를 입력하십시오." ;
 
 			btnDelete.Enabled = false ;

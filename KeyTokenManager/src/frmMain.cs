@@ -893,15 +893,15 @@ namespace KeyTokenManager
         }
 
         /// <summary>
-        /// m_iCurrentListVew set to -1 works as a re-entry guard. It is set before resetPanelCert,
+        /// m_iCurrentListView set to -1 works as a re-entry guard. It is set before resetPanelCert,
         /// so any ItemChecked events raised while the panel resets are ignored. It ends as
         /// KeyToken_HARD when lvHard has checked items and KeyToken_IDLE otherwise.
         /// </summary>
         void lvHard_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
         {
-            if(this.m_iCurrentListVew != -1)
+            if(this.m_iCurrentListView != -1)
             {
-                this.m_iCurrentListVew = -1;
+                this.m_iCurrentListView = -1;
                 resetPanelCert(this.lvHard);
 
                 if(this.lvHard.CheckedItems.Count > 0)
@@ -952,12 +952,12 @@ namespace KeyTokenManager
 
                     this.btnDelete.Enabled = true;
 
-                    this.m_iCurrentListVew = KeyToken_HARD;
+                    this.m_iCurrentListView = KeyToken_HARD;
                 }
                 else
                 {
                     this.lblCertState.ForeColor = SystemColors.ControlText;
-                    this.m_iCurrentListVew = KeyToken_IDLE;
+                    this.m_iCurrentListView = KeyToken_IDLE;
                 }
             }
             

@@ -75,7 +75,7 @@ namespace KeyTokenManager.Tests
                 ListView lvHard = ui.List("lvHard");
 
                 Row(lvHard, "홍길동").Checked = true;
-                Assert.Equal(1, ui.Get<int>("m_iCurrentListVew"));
+                Assert.Equal(1, ui.Get<int>("m_iCurrentListView"));
                 Assert.Contains("복사하거나 삭제할 수 있습니다", ui.Get<Label>("lblCertState").Text);
                 Assert.True(ui.Get<RadioButton>("rbUSB").Enabled);
                 Assert.False(ui.Get<RadioButton>("rbHSM").Enabled);
@@ -92,10 +92,10 @@ namespace KeyTokenManager.Tests
                 // Checking in another list unchecks this one.
                 ui.List("lvUSB").Items[0].Checked = true;
                 Assert.Empty(lvHard.CheckedItems);
-                Assert.Equal(2, ui.Get<int>("m_iCurrentListVew"));
+                Assert.Equal(2, ui.Get<int>("m_iCurrentListView"));
 
                 ui.List("lvUSB").Items[0].Checked = false;
-                Assert.Equal(0, ui.Get<int>("m_iCurrentListVew"));
+                Assert.Equal(0, ui.Get<int>("m_iCurrentListView"));
                 Assert.False(ui.Get<Button>("btnDelete").Enabled);
             }
         }
