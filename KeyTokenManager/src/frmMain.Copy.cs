@@ -15,13 +15,7 @@ namespace KeyTokenManager
 		/// in that list. A token call that throws stops the timer and exits the application, while
 		/// a non-zero return code is reported and the method returns.
 		/// </summary>
-		private void
-		btnCopy_Click(
-			object
-			sender,
-			System.EventArgs
-			e
-			)
+		private void btnCopy_Click(object sender, System.EventArgs e)
 		{
 			if ( m_iCurrentListView == KeyToken_HARD )	// 하드 디스크 공인인증서를 복사하고자 하는 경우
 			{
