@@ -36,7 +36,7 @@ namespace KeyTokenManager
 
 				if ( rbUSB.Checked == true )
 				{
-					string sUsbTargtDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI"));
+					string sUsbTargetDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI"));
 					bool bResult = true;
 					// Every file in the source folder is copied, not only the certificate and key.
 					string[] arrsFileName = Directory.GetFiles(sSourceDirectory);
@@ -45,7 +45,7 @@ namespace KeyTokenManager
 						// A file not yet present on the target is copied without asking.
 						DialogResult dlg_result = DialogResult.Yes;
 						string sFileName = Path.GetFileName(s);
-						string sFullName = Path.Combine(sUsbTargtDirectory, sFileName);
+						string sFullName = Path.Combine(sUsbTargetDirectory, sFileName);
 						if ( File.Exists(sFullName) == true )
 						{
 							string sMessage;
@@ -65,8 +65,8 @@ namespace KeyTokenManager
 						// file is actually written.
 						if ( dlg_result == DialogResult.Yes )
 						{
-							if ( !Directory.Exists(sUsbTargtDirectory) )
-								Directory.CreateDirectory(sUsbTargtDirectory);
+							if ( !Directory.Exists(sUsbTargetDirectory) )
+								Directory.CreateDirectory(sUsbTargetDirectory);
 							File.Copy(s, sFullName, true);
 						}
 						else
@@ -633,20 +633,20 @@ namespace KeyTokenManager
 
 				if ( rbUSB.Checked == true )
 				{
-					string sUsbTargtDirectory;
+					string sUsbTargetDirectory;
 					// RAAdmin folders keep the path from "\login" onward, so such a path must
 					// contain "\login".
 					if ( sSourceDirectory.IndexOf("RAAdmin") >= 0 )	// 가져오려는 공인인증서가 RAAdmin 공인인증서이면
-						sUsbTargtDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\login"));
+						sUsbTargetDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\login"));
 					else
-						sUsbTargtDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI"));
+						sUsbTargetDirectory = cbDrive.Text + sSourceDirectory.Substring(sSourceDirectory.IndexOf("\\NPKI"));
 					bool bResult = true;
 					string[] arrsFileName = Directory.GetFiles(sSourceDirectory);
 					foreach ( string s in arrsFileName )
 					{
 						DialogResult dlg_result = DialogResult.Yes;
 						string sFileName = Path.GetFileName(s);
-						string sFullName = Path.Combine(sUsbTargtDirectory, sFileName);
+						string sFullName = Path.Combine(sUsbTargetDirectory, sFileName);
 						if ( File.Exists(sFullName) == true )
 						{
 							string sMessage;
@@ -661,8 +661,8 @@ namespace KeyTokenManager
 						}
 						if ( dlg_result == DialogResult.Yes )
 						{
-							if ( !Directory.Exists(sUsbTargtDirectory) )
-								Directory.CreateDirectory(sUsbTargtDirectory);
+							if ( !Directory.Exists(sUsbTargetDirectory) )
+								Directory.CreateDirectory(sUsbTargetDirectory);
 							File.Copy(s, sFullName, true);
 						}
 						else
@@ -1313,24 +1313,24 @@ namespace KeyTokenManager
 				if ( rbUSB.Checked == true )
 				{
 					bool bResult = true;
-					// bResult records whether every file was written. bBadResult gates only the
+					// bResult records whether every file was written. bWriteFile gates only the
 					// current file and is reset before the key file.
-					bool bBadResult = true;
-					string sUsbTargtDirectory;
+					bool bWriteFile = true;
+					string sUsbTargetDirectory;
 					string sCertFileName;
 					// Rebuilds the folder from the stored dir name: "X\USER\cn=a" on drive "E:"
 					// gives "E:\NPKI\X\USER\cn=a", and an RAAdmin entry gives "E:\login\RAAdmin".
 					if ( string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 )	// RAAdmin 공인인증서이면
 					{
-						sUsbTargtDirectory = cbDrive.Text + "\\login\\" + m_KorEncoding.GetString(lstbyteData[0]);
+						sUsbTargetDirectory = cbDrive.Text + "\\login\\" + m_KorEncoding.GetString(lstbyteData[0]);
 						sCertFileName = "cert0.der";
 					}
 					else
 					{
-						sUsbTargtDirectory = cbDrive.Text + "\\NPKI\\" + m_KorEncoding.GetString(lstbyteData[0]);
+						sUsbTargetDirectory = cbDrive.Text + "\\NPKI\\" + m_KorEncoding.GetString(lstbyteData[0]);
 						sCertFileName = "signCert.der";
 					}
-					string sFullName = Path.Combine(sUsbTargtDirectory, sCertFileName);
+					string sFullName = Path.Combine(sUsbTargetDirectory, sCertFileName);
 					if ( File.Exists(sFullName) == true )
 					{
 						string sMessage;
@@ -1345,13 +1345,13 @@ namespace KeyTokenManager
 						if ( dlg_result == DialogResult.No )
 						{
 							bResult = false;
-							bBadResult = false;
+							bWriteFile = false;
 						}
 					}
-					if ( bBadResult == true )
+					if ( bWriteFile == true )
 					{
-						if ( !Directory.Exists(sUsbTargtDirectory) )
-							Directory.CreateDirectory(sUsbTargtDirectory);
+						if ( !Directory.Exists(sUsbTargetDirectory) )
+							Directory.CreateDirectory(sUsbTargetDirectory);
 						// File.Create truncates an existing file, so answering Yes replaces it in
 						// full.
 						using ( FileStream fs = File.Create(sFullName) )
@@ -1359,12 +1359,12 @@ namespace KeyTokenManager
 							fs.Write(lstbyteData[1], 0, lstbyteData[1].Length);
 						}
 					}
-					bBadResult = true;
+					bWriteFile = true;
 					if ( string.Compare(lvBackup.CheckedItems[0].SubItems[6].Text, "*") == 0 )	// RAAdmin 공인인증서이면
 						sCertFileName = "decdSignPri0.key";
 					else
 						sCertFileName = "signPri.key";
-					sFullName = Path.Combine(sUsbTargtDirectory, sCertFileName);
+					sFullName = Path.Combine(sUsbTargetDirectory, sCertFileName);
 					if ( File.Exists(sFullName) == true )
 					{
 						string sMessage;
@@ -1379,13 +1379,13 @@ namespace KeyTokenManager
 						if ( dlg_result == DialogResult.No )
 						{
 							bResult = false;
-							bBadResult = false;
+							bWriteFile = false;
 						}
 					}
-					if ( bBadResult == true )
+					if ( bWriteFile == true )
 					{
-						if ( !Directory.Exists(sUsbTargtDirectory) )
-							Directory.CreateDirectory(sUsbTargtDirectory);
+						if ( !Directory.Exists(sUsbTargetDirectory) )
+							Directory.CreateDirectory(sUsbTargetDirectory);
 						using ( FileStream fs = File.Create(sFullName) )
 						{
 							fs.Write(lstbyteData[2], 0, lstbyteData[2].Length);
