@@ -761,10 +761,10 @@ namespace KeyTokenManager
 
         SHA1 SHA1Crypto = new SHA1CryptoServiceProvider();
         // SHA1 gives 20 bytes, and only the first 16 are kept as the IV.
-        byte[] temp = SHA1Crypto.ComputeHash(abInitVector);
+        byte[] abIVHash = SHA1Crypto.ComputeHash(abInitVector);
 
         byte[] abSEEDInitVector = new byte[16];
-        Buffer.BlockCopy(temp, 0, abSEEDInitVector, 0, 16);
+        Buffer.BlockCopy(abIVHash, 0, abSEEDInitVector, 0, 16);
 
         // 암호화 데이터
         iResult = GetNodeByPath(out nodeTemp2, "/1");
