@@ -25,8 +25,6 @@ namespace KeyTokenManager
 		/// </summary>
 		private void lvUSB_ItemChecked(object sender, ItemCheckedEventArgs e)
 		{
-			string temp;
-
             // resetPanelCert can raise ItemChecked on other lists. Setting -1 first makes those
             // nested events return at once, so only the outer handler rebuilds the panel.
             if (m_iCurrentListView != -1)
@@ -71,8 +69,7 @@ namespace KeyTokenManager
                                 // The first two characters of column 2 are the drive prefix, for
                                 // example "E:". The source drive is left out of the destination
                                 // list.
-                                temp = lvUSB.CheckedItems[0].SubItems[2].Text.Substring(0, 2);
-                                if (string.Compare(temp, (string)m_arrlstUSB[i]) != 0)
+                                if (string.Compare(lvUSB.CheckedItems[0].SubItems[2].Text.Substring(0, 2), (string)m_arrlstUSB[i]) != 0)
                                     cbDrive.Items.Add(m_arrlstUSB[i]);
                             }
                             // Index 0 exists only if at least one drive other than the source was
@@ -189,7 +186,7 @@ namespace KeyTokenManager
 		/// </summary>
 		private void rbHSM_Click(object sender, EventArgs e)
 		{
-			string tempString ;
+			string sCertPWPrompt ;
 
 			// Short-circuiting keeps each CheckedItems[0] lookup on the list that is actually
 			// current. A USB path containing "RAAdmin", or a backup row whose column 6 is "*",
@@ -200,16 +197,16 @@ namespace KeyTokenManager
 				lblCertPW.Enabled = false ;
 				pnlCertPW.BackColor = SystemColors.Control ;
 				txtCertPW.Enabled = false ;
-				// tempString is inserted before the PIN prompt, so the prompt mentions the
+				// sCertPWPrompt is inserted before the PIN prompt, so the prompt mentions the
 				// certificate password only when one is asked for.
-				tempString = "" ;
+				sCertPWPrompt = "" ;
 			}
 			else
 			{
 				lblCertPW.Enabled = true ;
 				pnlCertPW.BackColor = Color.White ;
 				txtCertPW.Enabled = true ;
-				tempString = "공인인증서 비밀번호와 " ;
+				sCertPWPrompt = "공인인증서 비밀번호와 " ;
 			}
 
 			lblKeyTokenPW.Enabled = true ;
@@ -230,11 +227,11 @@ namespace KeyTokenManager
 			lblCertState.ForeColor = Color.Blue ;
 
 			if ( m_iCurrentListView == KeyToken_HARD )
-				lblCertState.Text = "※ 선택한 하드 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
+				lblCertState.Text = "※ 선택한 하드 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + sCertPWPrompt + "KeyToken 비밀번호를 입력하십시오." ;
 			else if ( m_iCurrentListView == KeyToken_USB )
-				lblCertState.Text = "※ 선택한 이동식 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
+				lblCertState.Text = "※ 선택한 이동식 디스크의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + sCertPWPrompt + "KeyToken 비밀번호를 입력하십시오." ;
 			else if ( m_iCurrentListView == KeyToken_BACKUP )
-				lblCertState.Text = "※ 선택한 백업영역의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + tempString + "KeyToken 비밀번호를 입력하십시오." ;
+				lblCertState.Text = "※ 선택한 백업영역의 공인인증서를 보안토큰으로 복사할 수 있습니다.\r\n\r\n" + sCertPWPrompt + "KeyToken 비밀번호를 입력하십시오." ;
 
 			// Delete is turned off once a copy destination is picked, so the two actions never
 			// stay armed together.
