@@ -82,7 +82,7 @@ namespace KeyTokenInit
 		#endregion // End of Private Methods
 
 		protected override void OnPaint(PaintEventArgs e) {
-			int left, right, Top, bottom;
+			int left, right, top, bottom;
 			Brush TextBrush;
 			Pen LinePen, ShadowPen;
 			Rectangle r = ClientRectangle;
@@ -104,28 +104,28 @@ namespace KeyTokenInit
 			right = r.Right - 1;
 			// The top edge runs through the caption's middle: a 20-high caption puts it 10 pixels
 			// down.
-			Top = r.Top + (int)(sizeOfText.Height * 0.5F);
+			top = r.Top + (int)(sizeOfText.Height * 0.5F);
 			bottom = r.Bottom - 1;
 
 			/// 外框 ///
-			e.Graphics.DrawLine(ShadowPen, left, Top, left + 9, Top);
+			e.Graphics.DrawLine(ShadowPen, left, top, left + 9, top);
 			// The shadow resumes past the caption, leaving a gap from left+9 to left+19+width; a
 			// 50-wide caption opens the top edge from x 10 to 70.
-			e.Graphics.DrawLine(ShadowPen, left + 19 + (int)sizeOfText.Width, Top, right, Top);
-			e.Graphics.DrawLine(ShadowPen, left, Top, left, bottom);
-			e.Graphics.DrawLine(ShadowPen, right, Top, right, bottom);
+			e.Graphics.DrawLine(ShadowPen, left + 19 + (int)sizeOfText.Width, top, right, top);
+			e.Graphics.DrawLine(ShadowPen, left, top, left, bottom);
+			e.Graphics.DrawLine(ShadowPen, right, top, right, bottom);
 			e.Graphics.DrawLine(ShadowPen, left, bottom, right, bottom);
 
 			// The line colour is drawn one pixel up and left of the shadow, so the shadow shows
 			// along one side as a second tone.
 			left--;
 			right--;
-			Top--;
+			top--;
 			bottom--;
-			e.Graphics.DrawLine(LinePen, left, Top, left + 10, Top);
-			e.Graphics.DrawLine(LinePen, left + 20 + (int)sizeOfText.Width, Top, right, Top);
-			e.Graphics.DrawLine(LinePen, left, Top, left, bottom);
-			e.Graphics.DrawLine(LinePen, right, Top, right, bottom);
+			e.Graphics.DrawLine(LinePen, left, top, left + 10, top);
+			e.Graphics.DrawLine(LinePen, left + 20 + (int)sizeOfText.Width, top, right, top);
+			e.Graphics.DrawLine(LinePen, left, top, left, bottom);
+			e.Graphics.DrawLine(LinePen, right, top, right, bottom);
 			e.Graphics.DrawLine(LinePen, left, bottom, right, bottom);
 			/// 外框 ///
 
