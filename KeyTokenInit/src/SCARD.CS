@@ -878,12 +878,12 @@ namespace KeyTokenInit
 
             if (2 == iApduType)
             {
-                uiLe = (uint)abApduCmd[4];
+                uiLe = abApduCmd[4];
             }
             else if (4 == iApduType)
             {
                 uiSendLength = uiSendLength - 1;
-                uiLe = (uint)abApduCmd[uiSendLength];
+                uiLe = abApduCmd[uiSendLength];
             }
 
             // To store the result
@@ -918,7 +918,7 @@ namespace KeyTokenInit
                 {
                     byte[] baSendBuff_2 = { 0x00, 0xC0, 0x00, 0x00, 0x00 };
 
-                    uint uiLe_2 = (uint)baRecvBuffer_1[uiRecvLength_1 - 1];
+                    uint uiLe_2 = baRecvBuffer_1[uiRecvLength_1 - 1];
 
                     // A length of 0 means 256
                     if (0 == uiLe)
