@@ -609,7 +609,7 @@ namespace KeyTokenManager
       byte[] abPBES2OID = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x05, 0x0D };
       byte[] abPBKDF2OID = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x05, 0x0C };
       byte[] abSEEDOID = { 0x2A, 0x83, 0x1A, 0x8C, 0x9A, 0x44, 0x01, 0x04 };
-      byte[] abPBEWithNAI_SHA1AndKCDSEEDCBCOID = { 0x2A, 0x83, 0x1A, 0x8C, 0x9A, 0x44, 0x01, 0x0F };
+      byte[] abPBEWithSHA1AndSEEDCBCOID = { 0x2A, 0x83, 0x1A, 0x8C, 0x9A, 0x44, 0x01, 0x0F };
 
       int iResult = GetNodeByPath(out nodeTemp, "/0/0");
       if (iResult != NO_ERROR)
@@ -719,7 +719,7 @@ namespace KeyTokenManager
           return ERR_DEC_DATA;
         }
       }
-      else if (CompareByteArray(nodeTemp.abValue, abPBEWithNAI_SHA1AndKCDSEEDCBCOID))
+      else if (CompareByteArray(nodeTemp.abValue, abPBEWithSHA1AndSEEDCBCOID))
       {
         // salt
         iResult = GetNodeByPath(out nodeTemp, "/0/1/0");
