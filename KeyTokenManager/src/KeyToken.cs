@@ -111,7 +111,7 @@ namespace KeyTokenManager
             abSerialNumber = Part(abInfo, 52, 16);
             bLifeCycle = abInfo[68];
             abLabel = Part(abInfo, 69, 32);
-            abCertState = Part(abInfo, 102, Math.Min((int)abInfo[101], abInfo.Length - 102));
+            abCertState = Part(abInfo, 102, Math.Min(abInfo[101], abInfo.Length - 102));
 
             if (m_abReadSerialNumber != null && !m_abReadSerialNumber.SequenceEqual(abSerialNumber))
             {
