@@ -82,7 +82,7 @@ namespace KeyTokenManager
       else if (nodeRoot.Tag.lNumber == ASN1Tag.NUM_BIT_STRING)
       {
         // Bit string contents are tried as nested DER after the leading unused-bits byte, hence
-        // offset 1. On failure the node stays a leaf and the call still returns 0.
+        // offset 1. On failure the node stays a leaf and the call still returns NO_ERROR.
         ASN1Node nodeChild = new ASN1Node();
         iRetValue = MakeTree(nodeChild, nodeRoot.abValue, 1);
         if (iRetValue == NO_ERROR)
